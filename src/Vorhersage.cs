@@ -1,4 +1,3 @@
-using EvraVia.BSHVorhersage;
 using Newtonsoft.Json.Linq;
 using System;
 
