@@ -329,9 +329,9 @@ namespace EvraVia
 
             // Newlines are removed so the label and its value sit on one line for the next match.
             string pre = Regex.Match(website, "<pre>[\\s\\S]*?</pre>").Value.Replace("\n", "");
-            // The value needs exactly one digit after the dot, for example "Wassertemperatur :
-            // 14.3" gives 14.3.
-            Match match = Regex.Match(pre, "Wassertemperatur\\s*:[0-9]*\\.[0-9]");
+            // The value needs exactly one digit after the dot and may follow white space, for
+            // example "Wassertemperatur : 14.3" gives 14.3.
+            Match match = Regex.Match(pre, "Wassertemperatur\\s*:\\s*[0-9]*\\.[0-9]");
 
             return double.Parse(match.Value.Substring(match.Value.IndexOf(":") + 1), CultureInfo.InvariantCulture);
         }
