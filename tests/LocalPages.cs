@@ -16,7 +16,7 @@ namespace EvraVia.Tests
         /// <summary>
         /// The page for each path; a path without a page answers 404.
         /// </summary>
-        public static readonly Dictionary<string, string> Pages = new Dictionary<string, string>();
+        private static readonly Dictionary<string, string> Pages = new Dictionary<string, string>();
 
         /// <summary>
         /// The path and query of every request DataService made.
