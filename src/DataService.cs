@@ -128,6 +128,7 @@ namespace EvraVia
             HttpWebResponse webResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 
             string website = new StreamReader(webResponse.GetResponseStream()).ReadToEnd(); // read the website and store it in a variable
+            webResponse.Close();
 
             string imgTag = Regex.Match(website, "<img [\\s\\S]*?>").Value; // extract the image tag
             string srcTag = Regex.Match(imgTag, "src=\\\"[\\s\\S]*?\\\"").Value; // extract the source of the image
@@ -153,7 +154,10 @@ namespace EvraVia
             Stream stream = webResponse.GetResponseStream();
             StreamReader reader = new StreamReader(stream);
 
-            return JObject.Parse(reader.ReadToEnd());
+            string json = reader.ReadToEnd();
+            webResponse.Close();
+
+            return JObject.Parse(json);
         }
 
         /// <summary>
@@ -224,7 +228,6 @@ namespace EvraVia
 
             SonneMondData smd = new SonneMondData(sa, su, ma, mu);
 
-            // Only this method closes its response; the other fetches leave theirs open.
             webResponse.Close();
 
             return smd;
@@ -243,6 +246,7 @@ namespace EvraVia
             Stream stream = webResponse.GetResponseStream();
             StreamReader reader = new StreamReader(stream);
             string website = reader.ReadToEnd();
+            webResponse.Close();
 
             // The first column header decides whether the first forecast is low or high water, and
             // the entries then alternate.
@@ -262,9 +266,9 @@ namespace EvraVia
                 // separate lines, for example "12.05." "14:30" "6,2 m".
                 string res = match.Value.Substring(match.Value.IndexOf("\">") + 2).Replace("<br>", "").Replace("</td>", "").Replace("\r", ""); // remove the tags...
                 string[] values = res.Split('\n'); // splitt it
-                // The date and time are parsed with the current culture, so the page format has to
-                // match the machine culture.
-                DateTime dat = DateTime.Parse(values[0].Trim() + " " + values[1].Trim());
+                // The date and time are parsed with the German culture of the page, whatever the
+                // machine culture.
+                DateTime dat = DateTime.Parse(values[0].Trim() + " " + values[1].Trim(), new CultureInfo("de-DE"));
                 string value = values[2].Trim();
                 // add the vor
                 if (isNiedrigwasser)
@@ -298,6 +302,7 @@ namespace EvraVia
             Stream stream = webResponse.GetResponseStream();
             StreamReader reader = new StreamReader(stream);
             string website = reader.ReadToEnd();
+            webResponse.Close();
 
             string[] tr = extractTr(website);
             // The indexes are positions of lines inside the Cuxhaven table row: line 3 is
@@ -326,6 +331,7 @@ namespace EvraVia
             Stream stream = webResponse.GetResponseStream();
             StreamReader reader = new StreamReader(stream);
             string website = reader.ReadToEnd();
+            webResponse.Close();
 
             // Newlines are removed so the label and its value sit on one line for the next match.
             string pre = Regex.Match(website, "<pre>[\\s\\S]*?</pre>").Value.Replace("\n", "");

@@ -27,6 +27,8 @@ namespace EvraVia
             logFile = Path.Combine(LogPath, "EvraVia_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
 
             lastLog = new DateTime(DateTime.Now.Ticks);
+            // On a new day the previous day's writer is closed before the new file is opened.
+            LogWriter?.Close();
             LogWriter = new StreamWriter(logFile, true);
             LogWriter.WriteLine("Application started");
             LogWriter.AutoFlush = true;

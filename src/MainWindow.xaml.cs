@@ -46,7 +46,7 @@ namespace EvraVia
             service = new DataService();
 
             // Runs synchronously in the constructor, so the window only appears after the first
-            // round of downloads; an exception from refresh() here aborts window creation.
+            // round of downloads.
             refresh();
 
             lastRefresh.Content = "Letzte Aktualisierung " + DateTime.Now.ToString("HH:mm:ss");
@@ -67,16 +67,16 @@ namespace EvraVia
             {
                 timeNow.Content = "Aktuelle Uhrzeit " + DateTime.Now.ToString("HH:mm:ss");
                 // The earlier of the two gauge deadlines drives the refresh. refresh() recomputes
-                // both deadlines, so the label is passed the field after it has been updated.
+                // both deadlines, so the label gets the earlier of the new ones.
                 if (DateTime.Now >= nextRefreshTimeMittel && nextRefreshTimeMittel <= nextRefreshTimeSteub)
                 {
                     refresh();
-                    updateRefreshTimeLabel(nextRefreshTimeMittel);
+                    updateRefreshTimeLabel(nextRefreshTimeMittel <= nextRefreshTimeSteub ? nextRefreshTimeMittel : nextRefreshTimeSteub);
                 }
                 else if (DateTime.Now >= nextRefreshTimeSteub)
                 {
                     refresh();
-                    updateRefreshTimeLabel(nextRefreshTimeSteub);
+                    updateRefreshTimeLabel(nextRefreshTimeMittel <= nextRefreshTimeSteub ? nextRefreshTimeMittel : nextRefreshTimeSteub);
                 }
             };
             dispatcherTimer.Interval = new TimeSpan(0, 0, 1);
@@ -105,11 +105,10 @@ namespace EvraVia
             }
             catch (Exception e)
             {
+                // Logs and goes on, so a failure neither aborts window creation nor escapes the
+                // timer tick. Each update step catches its own failures except checkForUpdates,
+                // updateTable and updateSperrwerk.
                 Logger.LogException(e);
-                // Rethrows after logging. Inside the timer tick this propagates out of the
-                // dispatcher callback. Each update step catches its own failures except
-                // checkForUpdates, updateTable and updateSperrwerk.
-                throw e;
             }
         }
 
@@ -331,7 +330,7 @@ namespace EvraVia
             // Channel rows 0–8 are checked against the Mittelgrund level with schraderTiefe as the
             // minimum; index 9 uses the Steubenhöft level with schraderlichte. Heights.heights
             // must therefore hold at least ten entries. If a gauge has never loaded, its Pegel is
-            // still null here.
+            // still null here and its rows are left as they are.
             updateRow(km1TiefeLBL, km1SchraderEL, schraderTiefe, Heights.heights[0], mittelPegel);
             updateRow(km2TiefeLBL, km2SchraderEL, schraderTiefe, Heights.heights[1], mittelPegel);
             updateRow(km3TiefeLBL, km3SchraderEL, schraderTiefe, Heights.heights[2], mittelPegel);
@@ -348,6 +347,11 @@ namespace EvraVia
         private void updateRow(System.Windows.Controls.Label tiefe, Ellipse Ell, int minTiefe, Height height,
             Pegel pegel)
         {
+            if (pegel == null)
+            {
+                return;
+            }
+
             tiefe.Content = height.getDiffHeight(pegel);
 
             if (height.test(pegel, minTiefe))
@@ -363,6 +367,11 @@ namespace EvraVia
         private void updateRowKlapp(System.Windows.Controls.Label tiefe, Ellipse Ell, int lichteHeight, Height height,
             Pegel pegel)
         {
+            if (pegel == null)
+            {
+                return;
+            }
+
             tiefe.Content = height.getDiffHeight(pegel);
 
             if (height.test(pegel, lichteHeight))
@@ -498,8 +507,13 @@ namespace EvraVia
 
         private void updateSperrwerk()
         {
-            // The barrier is shown red from a Steubenhöft level of 750 upwards. This throws if
-            // steubPegel has never been loaded.
+            // The barrier is shown red from a Steubenhöft level of 750 upwards. It is left as it
+            // is while steubPegel has never been loaded.
+            if (steubPegel == null)
+            {
+                return;
+            }
+
             if (steubPegel.Value >= 750.0)
             {
                 sperrwekrEll.Fill = new SolidColorBrush(Colors.Red);
