@@ -412,7 +412,7 @@ namespace EvraVia
             {
                 BitmapImage wetterWarn = new BitmapImage();
                 initBitMap(wetterWarn,
-                    new Uri("http://www.dwd.de/DWD/warnungen/warnstatus/SchilderHA.jpg"));
+                    new Uri(DataService.wetterWarnUrl));
                 // The crops need the pixels, which are only there after the asynchronous download
                 // finishes. Until then the full image is shown, and after that imgWetterWarn is
                 // replaced by a crop. Rectangle coordinates assume the current layout of the
@@ -442,7 +442,7 @@ namespace EvraVia
             {
                 BitmapImage seegang = new BitmapImage();
                 initBitMap(seegang,
-                    new Uri("http://www.dwd.de/DWD/wetter/wv_spez/seewetter/nordsa_24.png"));
+                    new Uri(DataService.seegangUrl));
                 // Same deferred-crop pattern as the warning image: the uncropped chart is shown
                 // until the download completes.
                 seegang.DownloadCompleted += (sender, e) =>
@@ -466,7 +466,7 @@ namespace EvraVia
             {
                 BitmapImage regen = new BitmapImage();
                 initBitMap(regen,
-                    new Uri("http://www.dwd.de/DWD/wetter/radar/rad_nib_akt.jpg"));
+                    new Uri(DataService.regenradarUrl));
                 imgRegen.Source = regen;
             }
             catch (Exception e)
