@@ -18,7 +18,7 @@ namespace EvraVia
         // pegel UUIDs
         public const string SteubenhöftUUID = "aad49293-242a-43ad-a8b1-e91d7792c4b2";
         public const string ZehnerlochUUID = "e574d0af-5c63-4306-b1d3-43b7359de06d";
-        public const string MittelgundUUID = "3ff99b92-4396-4fa7-af73-02b9c015dcad";
+        public const string MittelgrundUUID = "3ff99b92-4396-4fa7-af73-02b9c015dcad";
         public const string pegelParams = "?includeTimeseries=true&includeCurrentMeasurement=true";
 
         // general URLs
@@ -75,12 +75,12 @@ namespace EvraVia
         }
 
         /// <summary>
-        /// Get the data from Mittelgund.
+        /// Get the data from Mittelgrund.
         /// </summary>
         /// <returns>The Mittelgrund Pegel.</returns>
         public Pegel getMittelgrundValue()
         {
-            var pegel = getPegel(MittelgundUUID);
+            var pegel = getPegel(MittelgrundUUID);
             this.MittelNumber = pegel.number;
             return pegel;
         }

@@ -246,15 +246,15 @@ namespace EvraVia
                 }
 
                 mittelPegel = mittelgrund;
-                zehnerPegelLBL.Content = mittelPegel.Value.ToString();
-                switchTrendColors(zehnerPegelLBL, mittelPegel);
-                zehnerPegelLBL.FontStyle = FontStyles.Normal;
+                mittelPegelLBL.Content = mittelPegel.Value.ToString();
+                switchTrendColors(mittelPegelLBL, mittelPegel);
+                mittelPegelLBL.FontStyle = FontStyles.Normal;
 
                 updatePegelImg(mittelPegel,trendImgMittel);
             }
             catch (Exception e)
             {
-                zehnerPegelLBL.FontStyle = FontStyles.Italic;
+                mittelPegelLBL.FontStyle = FontStyles.Italic;
                 Logger.LogException(new PegelRefreshException("PegelRefresh Mittelgrund", e));
             }
         }
@@ -401,7 +401,7 @@ namespace EvraVia
             {
                 BitmapImage Mittelgrund = new BitmapImage();
                 initBitMap(Mittelgrund, service.getImageMittelSource());
-                imgZehner.Source = Mittelgrund;
+                imgMittel.Source = Mittelgrund;
             }
             catch (Exception e)
             {
@@ -484,13 +484,13 @@ namespace EvraVia
                 luftTempLBL.Content = data.Temp + " °C";
                 windstarkLBL.Content = data.WindSpeed + " Bft.";
                 windrichtungLBL.Content = data.WindRichtung;
-                WasertTempLBL.Content = data.WasserTemp + " °C";
+                WasserTempLBL.Content = data.WasserTemp + " °C";
                 luftDruckLBL.Content = data.LuftDruck + " hPa";
 
                 luftTempLBL.FontStyle = FontStyles.Normal;
                 windstarkLBL.FontStyle = FontStyles.Normal;
                 windrichtungLBL.FontStyle = FontStyles.Normal;
-                WasertTempLBL.FontStyle = FontStyles.Normal;
+                WasserTempLBL.FontStyle = FontStyles.Normal;
                 luftDruckLBL.FontStyle = FontStyles.Normal;
             }
             catch (Exception e)
@@ -499,7 +499,7 @@ namespace EvraVia
                 luftTempLBL.FontStyle = FontStyles.Italic;
                 windstarkLBL.FontStyle = FontStyles.Italic;
                 windrichtungLBL.FontStyle = FontStyles.Italic;
-                WasertTempLBL.FontStyle = FontStyles.Italic;
+                WasserTempLBL.FontStyle = FontStyles.Italic;
                 luftDruckLBL.FontStyle = FontStyles.Italic;
 
             }
@@ -516,11 +516,11 @@ namespace EvraVia
 
             if (steubPegel.Value >= 750.0)
             {
-                sperrwekrEll.Fill = new SolidColorBrush(Colors.Red);
+                sperrwerkEll.Fill = new SolidColorBrush(Colors.Red);
             }
             else
             {
-                sperrwekrEll.Fill = new SolidColorBrush(Colors.ForestGreen);
+                sperrwerkEll.Fill = new SolidColorBrush(Colors.ForestGreen);
             }
         }
 

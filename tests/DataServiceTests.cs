@@ -24,7 +24,7 @@ namespace EvraVia.Tests
         public void GaugeLevelsComeFromTheStationJson()
         {
             serveStation(DataService.SteubenhöftUUID, "5990020", 612.5, 1);
-            serveStation(DataService.MittelgundUUID, "9510066", 498, -1);
+            serveStation(DataService.MittelgrundUUID, "9510066", 498, -1);
             DataService service = new DataService();
 
             Pegel steub = service.getSteubenhöftValue();
@@ -38,7 +38,7 @@ namespace EvraVia.Tests
             Assert.Equal(Pegel.PegelTrend.Down, mittel.Trend);
             Assert.Equal(9510066, mittel.number);
             Assert.Contains(stationPath + DataService.SteubenhöftUUID + ".json" + DataService.pegelParams, LocalPages.Requests);
-            Assert.Contains(stationPath + DataService.MittelgundUUID + ".json" + DataService.pegelParams, LocalPages.Requests);
+            Assert.Contains(stationPath + DataService.MittelgrundUUID + ".json" + DataService.pegelParams, LocalPages.Requests);
         }
 
         [Fact]
