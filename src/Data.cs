@@ -37,8 +37,7 @@ namespace EvraVia
     {
         public override bool test(Pegel pegel, int minHeight)
         {
-            var pegelValue = pegel.Value;
-            if (height - pegelValue > minHeight)
+            if (height - pegel.Value > minHeight)
                 return true;
             return false;
         }

@@ -202,8 +202,6 @@ namespace EvraVia
         /// <returns>Returns the Sonne & Mond data in a Tupel.</returns>
         public SonneMondData getSMD()
         {
-            List<Vorhersage> vorher = new List<Vorhersage>();
-
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(bshUrl);
             HttpWebResponse webResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 
@@ -315,8 +313,7 @@ namespace EvraVia
 
             // Numbers are parsed with the invariant culture, so the page must use a dot as the
             // decimal separator; Beaufort must be a plain integer.
-            TempData td = new TempData(double.Parse(air_temp, CultureInfo.InvariantCulture), wind_dir, int.Parse(beaufort), sea_temp, double.Parse(pressure, CultureInfo.InvariantCulture));
-            return td;
+            return new TempData(double.Parse(air_temp, CultureInfo.InvariantCulture), wind_dir, int.Parse(beaufort), sea_temp, double.Parse(pressure, CultureInfo.InvariantCulture));
         }
 
         /// <summary>

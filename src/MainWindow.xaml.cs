@@ -279,9 +279,8 @@ namespace EvraVia
 
         private void updatePegelImg(Pegel pegel, Image img)
         {
-            Pegel.PegelTrend trend = pegel.Trend;
             Thickness margin;
-            switch (trend)
+            switch (pegel.Trend)
             {
                 case Pegel.PegelTrend.Down:
                     img.Source = BitmapToImageSource(Properties.Resources.arrowDown);
